@@ -80,6 +80,7 @@ public static class Arena
     /// <summary>Runs one typed line: its words hold for each of its frames.</summary>
     public static void Step(string line)
     {
+        var keys = Keys(Keyboard.current);
         var held = new HashSet<string>();
         Vector2 look = default, scroll = default;
         Vector2? click = null;
@@ -87,8 +88,8 @@ public static class Arena
         foreach (var word in line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
         {
             string[] kv = word.Split('=', 2);
-            if (Keys(Keyboard.current).ContainsKey(word) || word == "rmb") held.Add(word);
-            else if (kv[0] == "look" && TryPair(kv, out look)) { }
+            if (keys.ContainsKey(word) || word == "rmb") held.Add(word);
+            else if (kv[0] == "look" && TryPair(kv, out Vector2 turn)) look = turn;
             else if (kv[0] == "scroll" && float.TryParse(kv.ElementAtOrDefault(1), NumberStyles.Float, CultureInfo.InvariantCulture, out float dy)) scroll = new Vector2(0f, dy);
             else if (kv[0] == "click" && TryPair(kv, out Vector2 at)) click = at;
             else if (kv[0] == "client" && ulong.TryParse(kv.ElementAtOrDefault(1), out ulong id))
@@ -107,7 +108,7 @@ public static class Arena
 
         for (int i = 0; i < frames; i++)
         {
-            foreach (var (key, control) in Keys(Keyboard.current)) control.Set(held.Contains(key));
+            foreach (var (key, control) in keys) control.Set(held.Contains(key));
             Mouse.current.rightButton.Set(held.Contains("rmb"));
             Mouse.current.delta.Set(look);
             Mouse.current.scroll.Set(scroll);
@@ -128,9 +129,8 @@ public static class Arena
     {
         v = default;
         string[] p = kv.ElementAtOrDefault(1)?.Split(',') ?? Array.Empty<string>();
-        if (p.Length != 2 || !float.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out v.x)
-            || !float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out v.y)) return false;
-        return true;
+        return p.Length == 2 && float.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out v.x)
+            && float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out v.y);
     }
 
     /// <summary>The state after a line, as printed.</summary>
