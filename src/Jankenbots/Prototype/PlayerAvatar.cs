@@ -10,13 +10,13 @@ namespace Jankenbots.Prototype
     // client. NetworkObject for presence + a NetworkTransform replicates its
     // position/rotation so everyone sees everyone walk around the home yard.
     //
-    // CONTROL = CharacterController. NetworkTransform makes the RigidbodyKit
+    // CONTROL = CharacterController. NetworkTransform makes the Rigidbody
     // body kinematic and treats physics events as "server corrections", which
     // is what was fighting (snapping it back off walls). A CharacterController
     // is the transform-native mover for a Netcode human: it moves when you call
     // Move() (snappy, terrain-aware) and NetworkTransform still replicates the
     // final transform. The character becomes its OWN replicated body — there's
-    // no separate chassis RigidbodyKit sync to fight. WASD/arrow input from the
+    // no separate chassis Rigidbody sync to fight. WASD/arrow input from the
     // new Input System is camera-relative for the client.
     //
     // E claims a seat on the bot, Q releases it. While seated the avatar stands
