@@ -163,8 +163,8 @@ namespace Jankenbots.Prototype
             {
                 // This is the full point velocity, forward and vertical included, so the anchor
                 // brakes all motion at the tread point, not only sideways drift.
-                Vector3 lateralVel = chassis.GetPointVelocity(point);
-                chassis.AddForceAtPosition(-lateralVel * pivotAnchorStrength, point,
+                Vector3 pointVelocity = chassis.GetPointVelocity(point);
+                chassis.AddForceAtPosition(-pointVelocity * pivotAnchorStrength, point,
                                            ForceMode.Force);
                 chassis.AddTorque(-chassis.angularVelocity * pivotAngularResistance,
                                   ForceMode.Force);
