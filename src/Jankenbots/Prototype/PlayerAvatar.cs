@@ -136,10 +136,10 @@ namespace Jankenbots.Prototype
         private SeatManager.Seat? LocalSeat()
         {
             if (_seats == null || NetworkManager.Singleton == null) return null;
-            ulong lid = NetworkManager.Singleton.LocalClientId;
+            ulong me = NetworkManager.Singleton.LocalClientId;
             // Left is tested first, so if both seats name this client the avatar stands at Left.
-            if (_seats.PilotOf(SeatManager.Seat.Left) == lid) return SeatManager.Seat.Left;
-            if (_seats.PilotOf(SeatManager.Seat.Right) == lid) return SeatManager.Seat.Right;
+            if (_seats.PilotOf(SeatManager.Seat.Left) == me) return SeatManager.Seat.Left;
+            if (_seats.PilotOf(SeatManager.Seat.Right) == me) return SeatManager.Seat.Right;
             return null;
         }
 
